@@ -406,8 +406,8 @@ namespace UpdateConfigFiles
 
         private int getConfigType(string configFile)
         {
-            // The name is split on backslash only, which fits Windows paths.
-            string fName = configFile.Substring(configFile.LastIndexOf(@"\") + 1);
+            // The name is taken with the platform's own separators, so it works on Windows and elsewhere.
+            string fName = Path.GetFileName(configFile);
 
             switch (fName.ToLower())
             {
