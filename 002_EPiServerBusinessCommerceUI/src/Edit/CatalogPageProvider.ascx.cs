@@ -9,8 +9,6 @@ using EPiServer.UI;
 using Mediachase.Commerce.Catalog;
 using Mediachase.Commerce.Catalog.Objects;
 using Mediachase.Commerce;
-using Mediachase.Commerce.Orders;
-using Mediachase.Commerce.Orders.Dto;
 
 namespace EPiServer.Business.Commerce.UI.Edit
 {

@@ -23,8 +23,8 @@ namespace EPiServer.Business.Commerce.UI.MasterPages
             viewContext.HttpContext = requestContext.HttpContext;
             viewContext.TempData = new TempDataDictionary();
             viewContext.ViewData = new ViewDataDictionary();
-            viewPage.Html = new HtmlHelper(viewContext, viewPage);
-            viewPage.Ajax = new AjaxHelper(viewContext, viewPage);
+            viewPage.Html = new HtmlHelper<object>(viewContext, viewPage);
+            viewPage.Ajax = new AjaxHelper<object>(viewContext, viewPage);
             return viewPage;
         }
 

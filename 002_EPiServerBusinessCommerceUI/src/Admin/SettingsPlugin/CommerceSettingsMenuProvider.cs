@@ -35,7 +35,7 @@ namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
             // ahead of its siblings.
             var settingsMenuItem = new UrlMenuItem(LanguageManager.Instance.Translate("/Commerce/Admin/Settings/GeneralSetting"),
                "/global/user/LocalCommerceSettingsMenu/MainMenu/Settings",
-               "/Admin/SettingsPlugin/CommerceSettingsPlugin.aspx")
+               "/Admin/SettingsPlugin/CommerceSettingsPlugIn.aspx")
             {
                 SortIndex = -990,
                 IsStyled = true,

@@ -8,13 +8,11 @@ using System.Xml;
 using EPiServer.Configuration;
 using EPiServer.Core;
 using EPiServer.DataAbstraction;
-using EPiServer.Framework.Initialization;
 using EPiServer.Licensing;
 using EPiServer.UI;
 using Mediachase.Licensing;
 using EPiServer.Web;
 using EPiServer.Web.WebControls;
-using EPiServer.Framework;
 using EPiServer;
 
 namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
@@ -136,12 +134,12 @@ namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
         {
             this.CommerceManagerUrl.Text = SettingFactory.Instance.Setting.CommerceManagerLink;
 
-            var listPage = PageDefinitionType.Load(SettingFactory.Instance.Setting.ProductListPageType);
+            var listPage = PageType.Load(SettingFactory.Instance.Setting.ProductListPageType);
             // A page type that no longer exists selects the empty entry with ID 0, which
             // BindPageTypeDropDownList inserts at the top of each list.
             this.ProductListPageType.SelectedValue = listPage != null ? listPage.ID.ToString() : "0";
             
-            var productPage = PageDefinitionType.Load(SettingFactory.Instance.Setting.ProductDetailPageType);
+            var productPage = PageType.Load(SettingFactory.Instance.Setting.ProductDetailPageType);
             this.ProductDetailPageType.SelectedValue = productPage != null ? productPage.ID.ToString() : "0";
             
         }
@@ -173,7 +171,7 @@ namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
                 // types or manager link, so both caches are cleared after a save.
                 PermanentLinkMapStore.Clear();
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 AddError(ErrorType.ValidationError, ex.Message);
                 SystemMessageContainer.Message = ex.Message;
@@ -402,7 +400,7 @@ namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
             {
                 this.AddError(ErrorType.ValidationError, lex.Message);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 this.AddError(ErrorType.ServiceError, ex.Message);
             }
@@ -492,7 +490,7 @@ namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
                 File.WriteAllBytes(tempLicenseFilePath, licenseContent);
                 license = LoadLicenseData(tempLicenseFileName);
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 // Any failure to read the file, including I/O errors, is reported the same way, as
                 // a license that is not valid.

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web.Routing;
 using EPiServer.Core;
-using EPiServer.Framework;
 using EPiServer.Security;
 using EPiServer.Shell.Navigation;
 using EPiServer.Shell.Web.UI.WebControls;

@@ -1,5 +1,4 @@
 using EPiServer.Core;
-using EPiServer.DataAccess;
 using EPiServer.DataAbstraction;
 using EPiServer.UI;
 using EPiServer.UI.WebControls;
