@@ -11,7 +11,7 @@ namespace EPiServer.UI
 {
 	public class SystemPageBase : Page
 	{
-		SystemMessageContainer _systemMessageContainer;
+		readonly SystemMessageContainer _systemMessageContainer = new SystemMessageContainer();
 
 		public SystemPageBase() { }
 
@@ -19,7 +19,7 @@ namespace EPiServer.UI
 
 		public SystemMessageContainer SystemMessageContainer
 		{
-			get { return _systemMessageContainer ?? (_systemMessageContainer = new SystemMessageContainer()); }
+			get { return _systemMessageContainer; }
 		}
 
 		public string Translate(string key)
@@ -32,11 +32,11 @@ namespace EPiServer.UI
 			return string.IsNullOrEmpty(title) ? "CMS" : title + " - CMS";
 		}
 
-		/// <summary>Shows the system message at the top of the form.</summary>
-		protected override void OnPreRender(EventArgs e)
+		/// <summary>Shows the system message at the top of the form, in the same place on every request.</summary>
+		protected override void OnInit(EventArgs e)
 		{
-			base.OnPreRender(e);
-			if (Form != null && _systemMessageContainer != null)
+			base.OnInit(e);
+			if (Form != null)
 				Form.Controls.AddAt(0, _systemMessageContainer);
 		}
 	}
@@ -79,6 +79,7 @@ namespace EPiServer.UI.WebControls
 		}
 	}
 
+	[ParseChildren(false)]
 	public class TabStrip : WebControl
 	{
 		public TabStrip() : base(HtmlTextWriterTag.Div) { }
