@@ -14,7 +14,7 @@ namespace EPiServer.Business.Commerce.UI.Edit.Plugin
     /// <summary>
     /// Commerce tag cloud management window
     /// </summary>
-    [EPiServer.PlugIn.GuiPlugIn(DisplayName = "Cloud", Description = "Management tag cloud", Area = EPiServer.PlugIn.PlugInArea.EditPanel, LanguagePath = "/Commerce/Edit/Plugin/TagCloud", Url = "~/Edit/Plugins/TagCloudActionWindow.ascx")]
+    [EPiServer.PlugIn.GuiPlugIn(DisplayName = "Cloud", Description = "Management tag cloud", Area = EPiServer.PlugIn.PlugInArea.EditPanel, LanguagePath = "/Commerce/Edit/Plugin/TagCloud", Url = "~/Edit/Plugin/TagCloudActionWindow.ascx")]
     public partial class TagCloudActionWindow : EPiServer.UserControlBase
     {
         /// <summary>

@@ -27,7 +27,11 @@
                 continue;
             PlugInList.Controls.Add(new HyperLink { Text = plugIn.DisplayName, NavigateUrl = "?plugin=" + plugIn.DisplayName });
             if (Request.QueryString["plugin"] == plugIn.DisplayName)
-                PlugInPanel.Controls.Add(LoadControl(plugIn.Url));
+            {
+                Control control = LoadControl(plugIn.Url);
+                control.ID = "PlugIn";
+                PlugInPanel.Controls.Add(control);
+            }
         }
         Type propertyType = PlugIns<PageDefinitionTypePlugInAttribute>().FirstOrDefault();
         if (propertyType != null && Request.QueryString["plugin"] == null)
@@ -53,6 +57,7 @@
 <head runat="server"><title>Edit</title></head>
 <body>
     <form id="EditForm" runat="server">
+        <asp:ScriptManager ID="EditScriptManager" runat="server" />
         <asp:Panel ID="PlugInList" runat="server" />
         <asp:Panel ID="PropertyPanel" runat="server" />
         <asp:Button ID="SaveButton" Text="Save" OnClick="Save" runat="server" />
