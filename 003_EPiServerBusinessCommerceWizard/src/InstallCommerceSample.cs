@@ -4,10 +4,8 @@ using System.Windows.Forms;
 using System.Security;
 using System.Security.Principal;
 using System.IO;
-using Microsoft.Web.Administration;
 using System.Xml.XPath;
 using System.Xml.Serialization;
-using EPiServer.Business.Commerce.Wizard.Resources;
 using EPiServer.Install;
 using EPiServer.Install.Internal;
 using System.Threading;
@@ -115,7 +113,7 @@ namespace EPiServer.Business.Commerce.Wizard
             {
                 StartInfo =
                 {
-                    FileName = String.Format("\"{0}\\{1}\"", InstallPath, ToolName),
+                    FileName = Path.Combine(InstallPath, ToolName),
                     WorkingDirectory = InstallPath,
                     Arguments = String.Format("\"{0}\"", everythintCatalogFile),
                     RedirectStandardError = true, RedirectStandardOutput = true,
@@ -133,7 +131,7 @@ namespace EPiServer.Business.Commerce.Wizard
             {
                 StartInfo =
                 {
-                    FileName = String.Format("\"{0}\\{1}\"", InstallPath, ToolName),
+                    FileName = Path.Combine(InstallPath, ToolName),
                     WorkingDirectory = InstallPath,
                     Arguments = String.Format("\"{0}\"", everythintCatalogFile),
                     RedirectStandardError = true,
