@@ -111,7 +111,11 @@ namespace Tests
 		public void Dispose()
 		{
 			if (_process != null && !_process.HasExited)
+			{
 				_process.Kill();
+				_process.WaitForExit();
+			}
+			Directory.Delete(Store, true);
 		}
 	}
 }

@@ -38,6 +38,5 @@ namespace EPiServer.Configuration
 	[Serializable]
 	public class HostSetting
 	{
-		public string Name { get; set; }
 	}
 }

@@ -134,7 +134,6 @@ namespace EPiServer
 	{
 		static readonly DataFactory _instance = new DataFactory();
 		readonly PageProviderMap _providerMap = new PageProviderMap();
-		readonly Dictionary<int, PageData> _pages = new Dictionary<int, PageData>();
 
 		public static DataFactory Instance
 		{
@@ -151,9 +150,10 @@ namespace EPiServer
 			return new PageDataCollection();
 		}
 
+		/// <summary>This host has no pages.</summary>
 		public PageData GetPage(PageReference pageLink)
 		{
-			return _pages[pageLink.ID];
+			throw new ArgumentException("There is no page " + pageLink + ".");
 		}
 	}
 
