@@ -13,7 +13,7 @@ namespace Mediachase.Commerce.Core
 
 		public Guid ApplicationId
 		{
-			get { return Store.Open().ApplicationId(Store.ConfigValue("configuration/CommerceFramework/Application/@defaultApplicationName")); }
+			get { return Store.Open().CurrentApplicationId(); }
 		}
 	}
 }

@@ -39,7 +39,8 @@ namespace Mediachase.Commerce.Website
 		{
 			get
 			{
-				DataRow site = Store.Open().Rows("Site", AppContext.Current.ApplicationId).OrderByDescending(r => (bool)r["IsDefault"]).FirstOrDefault();
+				Store store = Store.Open();
+				DataRow site = store.Rows("Site", store.CurrentApplicationId()).OrderByDescending(r => (bool)r["IsDefault"]).FirstOrDefault();
 				return site == null ? Guid.Empty : (Guid)site["SiteId"];
 			}
 		}
@@ -125,7 +126,12 @@ namespace Mediachase.Commerce.Catalog
 	public class CatalogContext
 	{
 		readonly Store _store = Store.Open();
-		readonly Guid _applicationId = AppContext.Current.ApplicationId;
+		readonly Guid _applicationId;
+
+		CatalogContext()
+		{
+			_applicationId = _store.CurrentApplicationId();
+		}
 
 		public static CatalogContext Current
 		{

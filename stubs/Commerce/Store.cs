@@ -75,6 +75,12 @@ namespace Mediachase.Commerce.Core
 			return (Guid)row["ApplicationId"];
 		}
 
+		/// <summary>Returns the id of the application that the program's config names.</summary>
+		public Guid CurrentApplicationId()
+		{
+			return ApplicationId(ConfigValue("configuration/CommerceFramework/Application/@defaultApplicationName"));
+		}
+
 		/// <summary>Reads one value from the running program's configuration file.</summary>
 		public static string ConfigValue(string xpath)
 		{
