@@ -84,6 +84,17 @@ namespace Tests
 				Assert.Equal("Please click on \"Install\" button to continue.", Status(wizard));
 				Assert.False(File.Exists(Path.Combine(store, "EcfStore.xml")));
 			}
+			// The installer has chosen the folder: only the sample page shows, with the prompt, and Install closes it.
+			using (var wizard = new InstallCommerceSampleWizard(Script) { SkipApplicationSelection = true, MediachaseImportTool = Path.Combine(WebApplication(store), "MediachaseECF", "Tools.zip") })
+			{
+				wizard.Features["importProductCatalog"] = false;
+				wizard.Show();
+				Assert.IsType<InstallCommerceSample>(wizard.Pages.Single());
+				Assert.Equal("Please click on \"Install\" button to continue.", Status(wizard));
+				wizard.Next();
+				Assert.True(wizard.IsDisposed);
+				Assert.False(File.Exists(Path.Combine(store, "EcfStore.xml")));
+			}
 			// Without Tools.zip nothing is unpacked; the missing-tool message gives way at once to the Install prompt.
 			using (InstallCommerceSampleWizard wizard = Show(Tools.NewFolder()))
 			{

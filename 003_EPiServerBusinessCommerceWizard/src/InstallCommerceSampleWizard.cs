@@ -100,13 +100,8 @@ namespace EPiServer.Business.Commerce.Wizard
 				Pages.Remove(ModuleFeatureSelectionControl);
 			}
 
-			// When selection is skipped and no import is wanted, _installCommerceSample stays null
-			// and the status call below it has no page to use.
-			if (!SkipApplicationSelection || (SkipApplicationSelection && ImportProduct))
-			{
-				_installCommerceSample = new InstallCommerceSample(this);
-				Pages.Insert(Pages.IndexOf(SelectSiteControl)+1, _installCommerceSample);
-			}
+			_installCommerceSample = new InstallCommerceSample(this);
+			Pages.Insert(Pages.IndexOf(SelectSiteControl)+1, _installCommerceSample);
 
 			if (SkipApplicationSelection)
 			{
