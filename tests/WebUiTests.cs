@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -39,11 +40,13 @@ namespace Tests
 		[Fact]
 		public void DeniedFolderLeavesItsMenuAndLinkWithoutDefaultFramesNothing()
 		{
-			using (WebHost host = HostWithLink("http://manager.local/Apps/"))
+			using (WebHost host = HostWithLink("http://manager.local/Apps/").Start())
 			{
+				Assert.Contains("Settings", host.Get("/Admin/SitePlugin/CommerceManager.aspx"));
+				// The running host starts the application again on the change.
 				string rules = Path.Combine(host.Site, "Admin", "SettingsPlugin", "web.config");
 				File.WriteAllText(rules, File.ReadAllText(rules).Replace("<allow users=\"*\" />", "<deny users=\"*\" />"));
-				host.Start();
+				Thread.Sleep(3000);
 
 				string page = host.Get("/Admin/SitePlugin/CommerceManager.aspx?EntryCode=boot");
 				Assert.Contains("src=\"\"", page);

@@ -13,13 +13,20 @@ namespace CmsHost
 {
 	public class Program : MarshalByRefObject
 	{
+		readonly ManualResetEvent _unloaded = new ManualResetEvent(false);
+
 		static void Main(string[] args)
 		{
 			string site = Path.GetFullPath(args.Length > 1 ? args[1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "site"));
-			var host = (Program)ApplicationHost.CreateApplicationHost(typeof(Program), "/", site);
-			host.Listen(int.Parse(args[0]));
-			Console.WriteLine("Serving {0} on http://127.0.0.1:{1}/", site, args[0]);
-			Thread.Sleep(Timeout.Infinite);
+			// ASP.NET unloads the application's domain when the site changes; the application starts again as a web server's would.
+			while (true)
+			{
+				var main = new Program();
+				var host = (Program)ApplicationHost.CreateApplicationHost(typeof(Program), "/", site);
+				host.Listen(int.Parse(args[0]), main);
+				Console.WriteLine("Serving {0} on http://127.0.0.1:{1}/", site, args[0]);
+				main._unloaded.WaitOne();
+			}
 		}
 
 		public override object InitializeLifetimeService()
@@ -27,12 +34,19 @@ namespace CmsHost
 			return null;
 		}
 
-		/// <summary>Starts listening inside the web application's domain.</summary>
-		public void Listen(int port)
+		/// <summary>Tells the main program that the web application's domain has unloaded.</summary>
+		public void Unloaded()
+		{
+			_unloaded.Set();
+		}
+
+		/// <summary>Starts listening inside the web application's domain; tells <paramref name="main"/> when the domain unloads.</summary>
+		public void Listen(int port, Program main)
 		{
 			var listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
+			AppDomain.CurrentDomain.DomainUnload += (sender, e) => main.Unloaded();
 			new Thread(() =>
 			{
 				while (true)
