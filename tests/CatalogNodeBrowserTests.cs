@@ -68,6 +68,12 @@ namespace Tests
 				page = host.Get("/UI/Edit/Default.aspx");
 				Assert.Contains("value=\"Shoes\"", page);
 				Assert.Contains("BrowserButtonClick(&#39;shoes&#39;", page);
+
+				// A code whose node is gone shows no name, and its quote stays inside the script string.
+				host.PostBack("/UI/Edit/Default.aspx", page, new NameValueCollection { { "hiddenField", "o'neill" }, { "SaveButton", "Save" } });
+				page = host.Get("/UI/Edit/Default.aspx");
+				Assert.Contains("readonly=\"readonly\" id=\"nodeCodeTextBox\" runat=\"server\" value=\"\"", page);
+				Assert.Contains("BrowserButtonClick(&#39;o\\u0027neill&#39;", page);
 				Assert.Contains("function BrowserButtonClick(nodeCode, nameBoxId, codeBoxId)", host.Get("/ClientResources/CatalogNodeBrowser/CatalogNodeBrowser.js"));
 			}
 		}

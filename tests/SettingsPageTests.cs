@@ -40,6 +40,13 @@ namespace Tests
 				Assert.Contains("value=\"http://manager.local/default.aspx\"", page);
 				Assert.DoesNotContain("other.local", page);
 			}
+			// A site with no site id gets its placeholder site information again after the save.
+			using (WebHost host = new WebHost())
+			{
+				string config = Path.Combine(host.Site, "web.config");
+				File.WriteAllText(config, File.ReadAllText(config).Replace("<add key=\"episerver:SiteId\" value=\"CommerceSite\" />", ""));
+				Assert.Contains("The settings were saved.", host.Start().PostBack(Url, host.Get(Url), Fields("saveChanges")));
+			}
 		}
 
 		[Fact]

@@ -23,6 +23,7 @@ namespace EPiServer.Business.Commerce.UI.MasterPages
             viewContext.HttpContext = requestContext.HttpContext;
             viewContext.TempData = new TempDataDictionary();
             viewContext.ViewData = new ViewDataDictionary();
+            viewPage.ViewContext = viewContext;
             viewPage.Html = new HtmlHelper<object>(viewContext, viewPage);
             viewPage.Ajax = new AjaxHelper<object>(viewContext, viewPage);
             return viewPage;

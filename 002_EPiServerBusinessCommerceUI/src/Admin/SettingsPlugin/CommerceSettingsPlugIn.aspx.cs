@@ -436,8 +436,12 @@ namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
         private void RefreshControls()
         {
             // Setting the field to null makes CurrentSiteInformation load again, so a newly
-            // written license is seen.
+            // written license is seen. A site with no site information gets the placeholder again.
             this._currentSiteInformation = null;
+            if (this.CurrentSiteInformation == null)
+            {
+                this.CreateDummyCurrentSiteInformation();
+            }
             this.BindControls();
             this.DataBind();
             this.LoadSettings();

@@ -234,6 +234,7 @@ namespace EPiServer.Business.Commerce.UI.Edit.Plugin
         protected void tagCloudDataGridView_RowCancelingEdit(object sender, GridViewCancelEditEventArgs e)
         {
             tagCloudDataGridView.EditIndex = -1;
+            this.EditingTagId = Guid.Empty;
             BindTagCloudData();
             TurnOffEditMode(e.RowIndex);
         }
@@ -329,6 +330,7 @@ namespace EPiServer.Business.Commerce.UI.Edit.Plugin
                     TurnOffEditMode(tagCloudDataGridView.EditIndex);
 
                     tagCloudDataGridView.EditIndex = -1;
+                    this.EditingTagId = Guid.Empty;
                     tags = TagFactory.Instance.ListTags().ToList();
                     BindTagCloudData();
                 }

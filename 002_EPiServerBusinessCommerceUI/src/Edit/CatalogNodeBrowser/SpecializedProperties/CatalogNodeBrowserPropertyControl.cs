@@ -2,6 +2,7 @@ using EPiServer.Core;
 using EPiServer.Web.PropertyControls;
 using Mediachase.Commerce.Catalog;
 using System;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
@@ -60,9 +61,10 @@ namespace EPiServer.Business.Commerce.UI.Edit.CatalogNodeBrowser.SpecializedProp
                 //Get the catalog node name
                 if (!string.IsNullOrEmpty(nodeCode))
                 {
-                    // The stored value is a node code. The visible box shows the node's name while
-                    // the hidden box keeps the code.
-                    string nodeName = CatalogContext.Current.GetCatalogNode(nodeCode).Name;
+                    // The stored value is a node code. The visible box shows the node's name, or
+                    // nothing when the node is gone, while the hidden box keeps the code.
+                    var node = CatalogContext.Current.GetCatalogNode(nodeCode);
+                    string nodeName = node != null ? node.Name : string.Empty;
                     _nodeCodeTextBox.Attributes["value"] = nodeName;
                     _hiddenTextBox.Attributes["value"] = nodeCode;
                 }
@@ -76,7 +78,7 @@ namespace EPiServer.Business.Commerce.UI.Edit.CatalogNodeBrowser.SpecializedProp
                 Controls.Add(outerDiv);
 
                 //Register the onclick event for the browse button
-                _browseButton.Attributes.Add("onclick", "BrowserButtonClick('" + nodeCode + "', '" + _nodeCodeTextBox.ClientID + "', '" + _hiddenTextBox.ClientID + "')");
+                _browseButton.Attributes.Add("onclick", "BrowserButtonClick('" + HttpUtility.JavaScriptStringEncode(nodeCode) + "', '" + _nodeCodeTextBox.ClientID + "', '" + _hiddenTextBox.ClientID + "')");
             }
         }
 
