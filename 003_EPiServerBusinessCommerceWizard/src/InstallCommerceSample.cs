@@ -123,7 +123,11 @@ namespace EPiServer.Business.Commerce.Wizard
             };
 
             process.Start();
+            // Both pipes are read as they fill, so a tool that writes much output is not blocked.
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
             process.WaitForExit();
+            process.Dispose();
 
             everythintCatalogFile = InstallPath + "\\DataFiles\\CatalogExport-B2C-Brands.zip";
 
@@ -142,7 +146,10 @@ namespace EPiServer.Business.Commerce.Wizard
             };
 
             process.Start();
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
             process.WaitForExit();
+            process.Dispose();
 
             // Closing the dialog here lets ShowDialog in ImportCatalog return once both imports
             // have exited.
@@ -229,7 +236,7 @@ namespace EPiServer.Business.Commerce.Wizard
                             if (size > 0)
                             {
                                 streamWriter.Write(data, 0, size);
-                                progress += size;
+                                progress = zipInputStream.Position;
                                 percent = (int)((progress * 100.0f) / fileSize);
                                 _waitingDialog.ProgressPercent = percent;
                             }
