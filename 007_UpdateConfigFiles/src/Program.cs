@@ -599,8 +599,8 @@ namespace UpdateConfigFiles
         //updated version of command in accompanying .targets file
         private void XmlUpdateCopy(string _xmlFileName, string _namespace, string _prefix, string _xpath, string _value)
         {
-            // Any failure to load, match or save is only printed. The run then continues with the
-            // next XPath or file, and the exit code does not report it.
+            // Any failure to load, match or save is printed. The run then continues with the
+            // next XPath or file, and the exit code reports it.
             try
             {
                 XmlDocument doc = new XmlDocument();
@@ -642,6 +642,7 @@ namespace UpdateConfigFiles
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                Environment.ExitCode = 1;
             }
         }
 
