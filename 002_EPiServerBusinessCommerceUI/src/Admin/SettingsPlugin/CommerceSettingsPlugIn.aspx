@@ -16,7 +16,7 @@
             <p>Product detail page type: <asp:DropDownList ID="ProductDetailPageType" runat="server" /></p>
         </asp:Panel>
         <asp:Panel ID="LicenseSettings" runat="server">
-            <asp:Label ID="liceseSavedInformation" runat="server" />
+            <asp:Label ID="licenseSavedInformation" runat="server" />
             <p><asp:Literal ID="Literal1" Text="Licence number: " runat="server" /><asp:Label ID="LicenseNumber" runat="server" /></p>
             <p><asp:Literal ID="Literal2" Text="Licence file: " runat="server" /><asp:Label ID="LicenseFilePath" runat="server" /></p>
             <p><asp:Literal ID="Literal9" Text="Licensed to: " runat="server" /><asp:Label ID="Owner" runat="server" /></p>
@@ -24,7 +24,7 @@
             <p><asp:Literal ID="Literal11" Text="Licence type: " runat="server" /><asp:Label ID="LicenseType" runat="server" /></p>
             <p><asp:Literal ID="Literal3" Text="Expires: " runat="server" /><asp:Label ID="ExpirationDate" runat="server" /></p>
             <asp:Literal ID="Literal4" Text="Features:" runat="server" />
-            <asp:Repeater ID="featuresRepeter" runat="server"><ItemTemplate><div><%# Container.DataItem %></div></ItemTemplate></asp:Repeater>
+            <asp:Repeater ID="featuresRepeater" runat="server"><ItemTemplate><div><%# Container.DataItem %></div></ItemTemplate></asp:Repeater>
             <asp:Literal ID="Literal12" Text="Restrictions:" runat="server" />
             <asp:Repeater ID="Restrictions" runat="server"><ItemTemplate><div><%# Container.DataItem %></div></ItemTemplate></asp:Repeater>
             <h2><EPiServer:Translate ID="Translate7" Text="/Commerce/Admin/License/ManagementOptions" runat="server" /></h2>

@@ -256,7 +256,7 @@ namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
         /// </summary>
         private void BindControls()
         {
-            this.liceseSavedInformation.Visible = false;
+            this.licenseSavedInformation.Visible = false;
             // The license file is looked up at the root of the web application.
             string fileName = Server.MapPath(string.Format("/{0}", "EPiServerCommerceLicense.config"));
             if (File.Exists(fileName))
@@ -339,7 +339,7 @@ namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
                     }
 
                     this.Restrictions.DataSource = license.Restrictions;
-                    this.featuresRepeter.DataSource = features;
+                    this.featuresRepeater.DataSource = features;
                 }
             }
             else
@@ -455,8 +455,8 @@ namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
 
         private void ShowUpdatedLicenseMessage()
         {
-            this.liceseSavedInformation.Text = string.Format(CultureInfo.InvariantCulture, this.Translate("/Commerce/Admin/License/licensesavedinformation"), this.LicenseNumber.Text);
-            this.liceseSavedInformation.Visible = true;
+            this.licenseSavedInformation.Text = string.Format(CultureInfo.InvariantCulture, this.Translate("/Commerce/Admin/License/licensesavedinformation"), this.LicenseNumber.Text);
+            this.licenseSavedInformation.Visible = true;
             return;
         }
 

@@ -11,7 +11,7 @@ namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
         protected global::System.Web.UI.WebControls.TextBox CommerceManagerUrl;
         protected global::System.Web.UI.WebControls.RegularExpressionValidator CommerceManagerUrlValidator;
         protected global::System.Web.UI.WebControls.Panel LicenseSettings;
-        protected global::System.Web.UI.WebControls.Label liceseSavedInformation;
+        protected global::System.Web.UI.WebControls.Label licenseSavedInformation;
         protected global::System.Web.UI.WebControls.Literal Literal1;
         protected global::System.Web.UI.WebControls.Label LicenseNumber;
         protected global::System.Web.UI.WebControls.Literal Literal2;
@@ -25,7 +25,7 @@ namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
         protected global::System.Web.UI.WebControls.Literal Literal3;
         protected global::System.Web.UI.WebControls.Label ExpirationDate;
         protected global::System.Web.UI.WebControls.Literal Literal4;
-        protected global::System.Web.UI.WebControls.Repeater featuresRepeter;
+        protected global::System.Web.UI.WebControls.Repeater featuresRepeater;
         protected global::System.Web.UI.WebControls.Literal Literal12;
         protected global::System.Web.UI.WebControls.Repeater Restrictions;
         protected global::EPiServer.Web.WebControls.Translate Translate7;

@@ -11,7 +11,7 @@
             HandBack(document.getElementById('<%= nameField.ClientID %>').value, document.getElementById('<%= codeField.ClientID %>').value);
         }
     </script>
-    <asp:ScriptManager ID="scripManager" runat="server" />
+    <asp:ScriptManager ID="scriptManager" runat="server" />
     <asp:UpdateProgress ID="updateProgress" AssociatedUpdatePanelID="updatePanel" runat="server">
         <ProgressTemplate>Loading...</ProgressTemplate>
     </asp:UpdateProgress>

@@ -26,10 +26,10 @@ namespace EPiServer.Business.Commerce.UI.Edit.CatalogNodeBrowser
 	{
 		const string	_KeyXml = "EPiServer.Business.Commerce.Sample.Templates.Commerce.Pages.CatalogNodeBrowser::Xml";
 		const string	_KeyNodes = "EPiServer.Business.Commerce.Sample.Templates.Commerce.Pages.CatalogNodeBrowser::Nodes";
-		const char _Seperatetor = ';';
+		const char _Separator = ';';
 		XmlDocument	_xmlDoc = null;
 
-		protected ScriptManager scripManager;
+		protected ScriptManager scriptManager;
 		protected HtmlGenericControl errorDiv;
 		protected UpdateProgress updateProgress;
 		protected UpdatePanel updatePanel;
@@ -297,8 +297,8 @@ namespace EPiServer.Business.Commerce.UI.Edit.CatalogNodeBrowser
 					}
 					else if (e.Node.Depth > 1)
 					{
-						catalogId = Int32.Parse(e.Node.Value.Split(_Seperatetor)[0]);
-						catalogNodeId = Int32.Parse(e.Node.Value.Split(_Seperatetor)[1]);
+						catalogId = Int32.Parse(e.Node.Value.Split(_Separator)[0]);
+						catalogNodeId = Int32.Parse(e.Node.Value.Split(_Separator)[1]);
 						try
 						{
 							// The cast throws InvalidCastException when the session holds another
@@ -328,11 +328,11 @@ namespace EPiServer.Business.Commerce.UI.Edit.CatalogNodeBrowser
 							{
 								// The value is "catalogId;catalogNodeId", for example "3;42"; the
 								// deeper levels and GetSelectedCode split it on the separator.
-								TreeNode subNode = new TreeNode(catalogNode.Name, string.Concat(catalogNode.CatalogId.ToString(), _Seperatetor, catalogNode.CatalogNodeId.ToString()));
+								TreeNode subNode = new TreeNode(catalogNode.Name, string.Concat(catalogNode.CatalogId.ToString(), _Separator, catalogNode.CatalogNodeId.ToString()));
 								subNode.PopulateOnDemand = true;
 								subNode.SelectAction = TreeNodeSelectAction.Select;
 								e.Node.ChildNodes.Add(subNode);
-								xmlNode.AppendChild(CreateXmlNode(catalogNode.Name, string.Concat(catalogNode.CatalogId.ToString(), _Seperatetor, catalogNode.CatalogNodeId.ToString()), false, true));
+								xmlNode.AppendChild(CreateXmlNode(catalogNode.Name, string.Concat(catalogNode.CatalogId.ToString(), _Separator, catalogNode.CatalogNodeId.ToString()), false, true));
 							}
 						);
 						catalogTree.ExpandDepth = e.Node.Depth + 1;
@@ -433,7 +433,7 @@ namespace EPiServer.Business.Commerce.UI.Edit.CatalogNodeBrowser
 				if (pageProvider == null)
 				{
 					// The second part of the value is the catalog node id.
-					string catalogNodeId = catalogTree.SelectedNode.Value.Split(_Seperatetor)[1];
+					string catalogNodeId = catalogTree.SelectedNode.Value.Split(_Separator)[1];
 					return CatalogContext.Current.GetCatalogNode(Int32.Parse(catalogNodeId)).ID;
 				}
 				else
