@@ -377,12 +377,12 @@ namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
         /// <param name="action">A Handler to the license action</param>
         private void GetLicenseHandler(LicenseServerAction action)
         {
-            bool validationError = false;
+            bool licenseSaved = false;
             try
             {
                 // The action's return value decides whether the saved license message is shown;
                 // true means the file was written.
-                validationError = action();
+                licenseSaved = action();
             }
             catch (InvalidOperationException)
             {
@@ -394,7 +394,7 @@ namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
 
                 // The license file has already been saved when its validation fails,
                 // so the user is informed that the license was updated.
-                validationError = true;
+                licenseSaved = true;
             }
             catch (LicenseException lex)
             {
@@ -409,7 +409,7 @@ namespace EPiServer.Business.Commerce.UI.Admin.SettingsPlugin
                 // Runs even after a failure. This rebinds from disk and settings and drops values
                 // the user typed.
                 this.RefreshControls();
-                if (validationError)
+                if (licenseSaved)
                 {
                     this.ShowUpdatedLicenseMessage();
                 }

@@ -165,7 +165,7 @@ namespace EPiServer.Business.Commerce.UI.Edit.CatalogNodeBrowser
 
 			//Set node as expanded if it were expanded before the treenode was removed.
 			if (xmlNode.ChildNodes.Count > 0)
-				treeNode.Expanded = (xmlNode.Attributes["Expand"].Value=="true")? true:false;
+				treeNode.Expanded = xmlNode.Attributes["Expand"].Value=="true";
 			if (xmlNode.Attributes["Populate"].Value=="true")
 				treeNode.PopulateOnDemand = true;
 			treeNode.SelectAction = TreeNodeSelectAction.Select;
@@ -384,13 +384,13 @@ namespace EPiServer.Business.Commerce.UI.Edit.CatalogNodeBrowser
 			{
 				// Construct the data path of the node.
 				string constructedPath = node.Attributes["Value"].Value;
-				XmlNode t = node;
+				XmlNode ancestor = node;
 				// Walks up to the document element, joining Value attributes with "/" to match
 				// TreeNode.ValuePath, for example "0/3/3;42".
-				while (t.ParentNode != null && t.ParentNode.NodeType != XmlNodeType.Document)
+				while (ancestor.ParentNode != null && ancestor.ParentNode.NodeType != XmlNodeType.Document)
 				{
-					t = t.ParentNode;
-					constructedPath = t.Attributes["Value"].Value + "/" + constructedPath;
+					ancestor = ancestor.ParentNode;
+					constructedPath = ancestor.Attributes["Value"].Value + "/" + constructedPath;
 				}
 
 				if (constructedPath == dataPath) 
@@ -399,9 +399,9 @@ namespace EPiServer.Business.Commerce.UI.Edit.CatalogNodeBrowser
 
 			if (node.HasChildNodes)
 			{
-				foreach (XmlNode drdNode in node.ChildNodes)
+				foreach (XmlNode childNode in node.ChildNodes)
 				{
-					retVal = FindXmlNode(drdNode, dataPath);
+					retVal = FindXmlNode(childNode, dataPath);
 
 					if (retVal != null) 
 						break;
