@@ -2,8 +2,8 @@
 <script type="text/javascript">
     // Searches as the user types: the phrase goes into the hidden search box whose button posts it back.
     function AsyncSearch() {
-        document.getElementById('<%= text.ClientID %>').value = document.getElementById('<%= searchBox.ClientID %>').value;
-        document.getElementById('<%= button.ClientID %>').click();
+        document.getElementById('<%= asyncSearchText.ClientID %>').value = document.getElementById('<%= searchBox.ClientID %>').value;
+        document.getElementById('<%= asyncSearchButton.ClientID %>').click();
     }
 </script>
 <div class="tagcloud">
@@ -15,8 +15,8 @@
     <asp:UpdatePanel ID="UpdatePanel1" runat="server">
         <ContentTemplate>
             <div style="display: none">
-                <asp:TextBox ID="text" runat="server" />
-                <asp:Button ID="button" CausesValidation="false" OnClick="button_Click" runat="server" />
+                <asp:TextBox ID="asyncSearchText" runat="server" />
+                <asp:Button ID="asyncSearchButton" CausesValidation="false" OnClick="asyncSearchButton_Click" runat="server" />
             </div>
             <div id="ErrorSummary" class="EP-validationSummary" runat="server"></div>
             <asp:ValidationSummary ID="ValidationSummary" runat="server" />

@@ -456,10 +456,9 @@ namespace EPiServer.Business.Commerce.UI.Edit.Plugin
         /// <summary>
         /// Both search inputs store the phrase in view state, where BindTagCloudData reads it.
         /// </summary>
-        protected void button_Click(object sender, EventArgs e)
+        protected void asyncSearchButton_Click(object sender, EventArgs e)
         {
-            string result = text.Text;
-            ViewState["SearchPhrase"] = result;
+            ViewState["SearchPhrase"] = asyncSearchText.Text;
             BindTagCloudData();
         }
 
@@ -486,8 +485,7 @@ namespace EPiServer.Business.Commerce.UI.Edit.Plugin
 
         protected void searchBox_TextChanged(object sender, EventArgs e)
         {
-            string result = searchBox.Text;
-            ViewState["SearchPhrase"] = result;
+            ViewState["SearchPhrase"] = searchBox.Text;
             BindTagCloudData();
         }
         #endregion

@@ -10,9 +10,9 @@ namespace EPiServer.Business.Commerce.UI.Edit.Plugin
 
         protected global::System.Web.UI.UpdatePanel UpdatePanel1;
 
-        protected global::System.Web.UI.WebControls.TextBox text;
+        protected global::System.Web.UI.WebControls.TextBox asyncSearchText;
 
-        protected global::System.Web.UI.WebControls.Button button;
+        protected global::System.Web.UI.WebControls.Button asyncSearchButton;
 
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl ErrorSummary;
 
