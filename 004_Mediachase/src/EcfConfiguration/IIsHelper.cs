@@ -12,17 +12,13 @@ namespace Mediachase.EcfConfiguration
 		public static string CreateVDir(string WebSite, string VDirName, string Path, bool RootDir, bool chkRead, bool chkWrite, bool chkExecute, bool chkScript, bool chkAuth, int webSiteNum)
 		{
 
-			string bStatus = string.Empty;
+			string status = string.Empty;
 
-			var whatsThis = new DirectoryEntry("IIS://localhost/Schema/AppIsolated");
-
-			bool isTrue = false;
-
+			var appIsolatedSchema = new DirectoryEntry("IIS://localhost/Schema/AppIsolated");
 
 			// The schema entry for AppIsolated is read only to tell metabase versions apart; a
 			// BOOLEAN syntax selects the older behaviour below.
-			if (whatsThis.Properties["Syntax"].Value.ToString().ToUpper() == "BOOLEAN") isTrue = true;
-			else isTrue = false;
+			bool isOlderMetabase = appIsolatedSchema.Properties["Syntax"].Value.ToString().ToUpper() == "BOOLEAN";
 
 			//Create objects for rootdir and newly created folder
 			DirectoryEntry rootVDir = new DirectoryEntry("IIS://localhost/W3SVC/" + webSiteNum + "/Root");
@@ -48,7 +44,7 @@ namespace Mediachase.EcfConfiguration
 						{
 							// A failed delete is recorded in the returned status instead of
 							// stopping the run; the add below may still succeed.
-							bStatus += ex.Message;
+							status += ex.Message;
 						}
 					}
 				}
@@ -88,16 +84,16 @@ namespace Mediachase.EcfConfiguration
 			newVDir.Properties["Path"][0] = Path;
 			newVDir.Properties["AppFriendlyName"][0] = VDirName;
 
-			if (!isTrue)
+			if (!isOlderMetabase)
 			{
 				newVDir.Properties["AspEnableParentPaths"][0] = true;
 			}
 
 			newVDir.CommitChanges();
 
-			bStatus += "VRoot " + VDirName + " created!";
+			status += "VRoot " + VDirName + " created!";
 
-			return bStatus;
+			return status;
 		}
 
 		// Creates an in-process application.
@@ -105,14 +101,11 @@ namespace Mediachase.EcfConfiguration
 		{
 			DirectoryEntry newVDir = new DirectoryEntry(metabasePath);
 
-			var whatsThis = new DirectoryEntry("IIS://localhost/Schema/AppIsolated");
+			var appIsolatedSchema = new DirectoryEntry("IIS://localhost/Schema/AppIsolated");
 
-			bool isTrue = false;
+			bool isOlderMetabase = appIsolatedSchema.Properties["Syntax"].Value.ToString().ToUpper() == "BOOLEAN";
 
-			if (whatsThis.Properties["Syntax"].Value.ToString().ToUpper() == "BOOLEAN") isTrue = true;
-			else isTrue = false;
-
-			if (!isTrue)
+			if (!isOlderMetabase)
 			{
 				// Mode 2 creates a pooled application; the friendly name is only set on this path.
 				newVDir.Invoke("AppCreate2", 2);
@@ -183,11 +176,11 @@ namespace Mediachase.EcfConfiguration
 		{
 			string metabasePath = "IIS://localhost/W3SVC";
 			DirectoryEntry rootSite = new DirectoryEntry(metabasePath);
-			bool oldpool = false;
+			bool poolAssigned = false;
 			foreach (DirectoryEntry site in rootSite.Children)
 			{
 				// Once the pool has been assigned, the remaining sites are skipped.
-				if (!oldpool)
+				if (!poolAssigned)
 				{
 					if (site.SchemaClassName == "IIsWebServer")
 					{
@@ -197,22 +190,22 @@ namespace Mediachase.EcfConfiguration
 						// the first match that finds the pool wins.
 						if (comment.Equals(siteName))
 						{
-							DirectoryEntry oldw3Svr2 = new DirectoryEntry(name + "/ROOT");
-							string oldpoolid = oldw3Svr2.Properties["AppPoolId"][0].ToString();
-							DirectoryEntry newpoolid = new DirectoryEntry(metabasePath + "/AppPools");
-							foreach (DirectoryEntry app in newpoolid.Children)
+							DirectoryEntry siteRoot = new DirectoryEntry(name + "/ROOT");
+							string oldpoolid = siteRoot.Properties["AppPoolId"][0].ToString();
+							DirectoryEntry appPools = new DirectoryEntry(metabasePath + "/AppPools");
+							foreach (DirectoryEntry pool in appPools.Children)
 							{
-								if (app.Name.Equals(appPoolName))
+								if (pool.Name.Equals(appPoolName))
 								{
 									// The root is changed only when the named pool exists;
 									// otherwise the site keeps its current pool.
-									oldw3Svr2.Properties["AppPoolId"].Value = app.Name;
-									oldpool = true;
-									oldw3Svr2.CommitChanges();
+									siteRoot.Properties["AppPoolId"].Value = pool.Name;
+									poolAssigned = true;
+									siteRoot.CommitChanges();
 									break;
 								}
 							}
-							if (oldpool) { break; }
+							if (poolAssigned) { break; }
 
 						}
 					}
