@@ -13,7 +13,7 @@ namespace Mediachase
 		/// A single static list shared by the whole process; entries stay until ClearAll, and
 		/// BindingList raises change events so a bound grid refreshes as errors arrive.
 		/// </summary>
-		private static BindingList<ExceptionItem> ex = new BindingList<ExceptionItem>();
+		private static BindingList<ExceptionItem> errors = new BindingList<ExceptionItem>();
 
 		/// <summary>
 		/// Adds the specified exception item.
@@ -21,57 +21,57 @@ namespace Mediachase
 		/// <param name="exceptionItem">The exception item.</param>
 		public static void Add(ExceptionItem exceptionItem)
 		{
-			ex.Add(exceptionItem);
+			errors.Add(exceptionItem);
 		}
 
 		/// <summary>
 		/// Adds the specified exception item.
 		/// </summary>
 		/// <param name="Header">The header.</param>
-		/// <param name="except">The exception.</param>
-		public static void Add(string Header, Exception except)
+		/// <param name="exception">The exception.</param>
+		public static void Add(string Header, Exception exception)
 		{
-			ExceptionItem ei = new ExceptionItem();
-			ei.Header = Header;
-			ei.exception = except;
+			ExceptionItem item = new ExceptionItem();
+			item.Header = Header;
+			item.exception = exception;
 			// The time is taken here, at the moment of recording, in local time rather than UTC.
-			ei.timeStamp = DateTime.Now;
+			item.timeStamp = DateTime.Now;
 			// All overloads funnel through Add(ExceptionItem), so entries keep the order they were
 			// recorded in.
-			ExceptionList.Add(ei);
+			ExceptionList.Add(item);
 		}
 		/// <summary>
 		/// Adds the specified Header.
 		/// </summary>
 		/// <param name="Header">The header.</param>
-		/// <param name="except">The except.</param>
+		/// <param name="exception">The exception.</param>
 		/// <param name="Suggestion">The suggestion.</param>
-		public static void Add(string Header, Exception except, string Suggestion)
+		public static void Add(string Header, Exception exception, string Suggestion)
 		{
-			ExceptionItem ei = new ExceptionItem();
-			ei.Header = Header;
-			ei.exception = except;
-			ei.timeStamp = DateTime.Now;
-			ei.Suggestion = Suggestion;
-			ExceptionList.Add(ei);
+			ExceptionItem item = new ExceptionItem();
+			item.Header = Header;
+			item.exception = exception;
+			item.timeStamp = DateTime.Now;
+			item.Suggestion = Suggestion;
+			ExceptionList.Add(item);
 		}
 
 		/// <summary>
 		/// Adds the specified header.
 		/// </summary>
 		/// <param name="Header">The header.</param>
-		/// <param name="except">The except.</param>
+		/// <param name="exception">The exception.</param>
 		/// <param name="Suggestion">The suggestion.</param>
 		/// <param name="SQL">The SQL.</param>
-		public static void Add(string Header, Exception except, string Suggestion, string SQL)
+		public static void Add(string Header, Exception exception, string Suggestion, string SQL)
 		{
-			ExceptionItem ei = new ExceptionItem();
-			ei.Header = Header;
-			ei.exception = except;
-			ei.timeStamp = DateTime.Now;
-			ei.Suggestion = Suggestion;
-			ei.SQL = SQL;
-			ExceptionList.Add(ei);
+			ExceptionItem item = new ExceptionItem();
+			item.Header = Header;
+			item.exception = exception;
+			item.timeStamp = DateTime.Now;
+			item.Suggestion = Suggestion;
+			item.SQL = SQL;
+			ExceptionList.Add(item);
 		}
 		
 		/// <summary>
@@ -79,7 +79,7 @@ namespace Mediachase
 		/// </summary>
 		public static void ClearAll()
 		{
-			ex.Clear();
+			errors.Clear();
 		}
 		/// <summary>
 		/// Determines whether this instance has errors.
@@ -90,7 +90,7 @@ namespace Mediachase
 		public static bool HasErrors()
 		{
             // An empty list means no errors; any entry counts, even one with a null exception.
-            return ex.Count > 0;
+            return errors.Count > 0;
 		}
 		/// <summary>
 		/// Return List of Errors
@@ -102,7 +102,7 @@ namespace Mediachase
 			{
 				// The live list itself is returned, not a copy, so anything a caller adds or
 				// removes shows in every bound view and in HasErrors.
-				return ex;
+				return errors;
 			}
 		}
 	}
