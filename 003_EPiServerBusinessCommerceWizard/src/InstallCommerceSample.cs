@@ -105,7 +105,7 @@ namespace EPiServer.Business.Commerce.Wizard
 
         private void ImportEverythingCatalog()
         {
-            var everythintCatalogFile = InstallPath + "\\DataFiles\\CatalogExport-B2C-Everything.zip";
+            var catalogFile = InstallPath + "\\DataFiles\\CatalogExport-B2C-Everything.zip";
 
             // The two catalogs are imported one after another, Everything before Brands, each run
             // from InstallPath.
@@ -115,7 +115,7 @@ namespace EPiServer.Business.Commerce.Wizard
                 {
                     FileName = Path.Combine(InstallPath, ToolName),
                     WorkingDirectory = InstallPath,
-                    Arguments = String.Format("\"{0}\"", everythintCatalogFile),
+                    Arguments = String.Format("\"{0}\"", catalogFile),
                     RedirectStandardError = true, RedirectStandardOutput = true,
                     UseShellExecute = false,
                     CreateNoWindow = true
@@ -129,7 +129,7 @@ namespace EPiServer.Business.Commerce.Wizard
             process.WaitForExit();
             process.Dispose();
 
-            everythintCatalogFile = InstallPath + "\\DataFiles\\CatalogExport-B2C-Brands.zip";
+            catalogFile = InstallPath + "\\DataFiles\\CatalogExport-B2C-Brands.zip";
 
             process = new Process
             {
@@ -137,7 +137,7 @@ namespace EPiServer.Business.Commerce.Wizard
                 {
                     FileName = Path.Combine(InstallPath, ToolName),
                     WorkingDirectory = InstallPath,
-                    Arguments = String.Format("\"{0}\"", everythintCatalogFile),
+                    Arguments = String.Format("\"{0}\"", catalogFile),
                     RedirectStandardError = true,
                     RedirectStandardOutput = true,
                     UseShellExecute = false,
@@ -184,7 +184,7 @@ namespace EPiServer.Business.Commerce.Wizard
 
             var zipInputStream = new Zip.ZipInputStream(fileStream);
             Zip.ZipEntry entry;
-            string tmpEntry;
+            string entryFileName;
             string destinationPath = outputFolder;
             if (!string.IsNullOrEmpty(destinationPath))
             {
@@ -201,8 +201,8 @@ namespace EPiServer.Business.Commerce.Wizard
                 // example, position 512000 of 2048000 gives 25.
                 var percent = (int)((progress * 100.0f) / fileSize);
                 _waitingDialog.ProgressPercent = percent;
-                tmpEntry = Path.GetFileName(entry.Name);
-                if (!String.IsNullOrEmpty(tmpEntry))
+                entryFileName = Path.GetFileName(entry.Name);
+                if (!String.IsNullOrEmpty(entryFileName))
                 {
                     if (destinationPath != null)
                     {
@@ -217,7 +217,7 @@ namespace EPiServer.Business.Commerce.Wizard
                         // The entry name is matched case-insensitively, and its folder becomes the
                         // working folder for the imports. If several entries match, the last one
                         // wins. If none match, InstallPath keeps its earlier value.
-                        if (ToolName.Equals(tmpEntry, StringComparison.OrdinalIgnoreCase))
+                        if (ToolName.Equals(entryFileName, StringComparison.OrdinalIgnoreCase))
                         {
                             InstallPath = Path.GetDirectoryName(filePath);
                         }
