@@ -72,8 +72,8 @@ namespace UpdateConfigFiles
 
         static void Main(string[] args)
         {
-            Program objP = new Program();
-            objP.Update(args);
+            Program program = new Program();
+            program.Update(args);
         }
 
         private void setConfigFileNames(String RootPath)
@@ -84,47 +84,44 @@ namespace UpdateConfigFiles
 
             List<string> configFiles = new List<string>();
 
-            int i = 0;
-
-            string temp;
+            string lowerCasePath;
 
             foreach (string file in allFiles)
             {
-                temp = file.ToLower();
+                lowerCasePath = file.ToLower();
 
                 // This first pass is a broad substring match on the lowercased full path.
                 // getConfigType then matches exact file names, and anything that does not fit
                 // returns -1 and is skipped.
-                if (temp.Contains(".config"))
+                if (lowerCasePath.Contains(".config"))
                 {
                     //should be a config file, just skip this check if not
                     if (
                         //database
-                        temp.Contains("connectionstrings.config")
-						|| temp.Contains("connectionstringssiteimport.config")
-						|| temp.Contains("connectionstringscatalogimport.config")
+                        lowerCasePath.Contains("connectionstrings.config")
+						|| lowerCasePath.Contains("connectionstringssiteimport.config")
+						|| lowerCasePath.Contains("connectionstringscatalogimport.config")
 						
                         //licensing
-                        || temp.Contains("licensemanager")
+                        || lowerCasePath.Contains("licensemanager")
                         
                         //file library settings
-                        || temp.Contains("baf.config")
+                        || lowerCasePath.Contains("baf.config")
 
                         //generic settings
-                        || temp.Contains("web.config")
-                        || temp.Contains("app.config")
+                        || lowerCasePath.Contains("web.config")
+                        || lowerCasePath.Contains("app.config")
 						
 						//import tools
-                        || temp.Contains("siteimport")
-                        || temp.Contains("catalogimport")
+                        || lowerCasePath.Contains("siteimport")
+                        || lowerCasePath.Contains("catalogimport")
                         
-                        || temp.Contains("ecf.app.config")
-                        || temp.Contains(@"mediachase.search.config")
-                        || temp.Contains(@"quartz.server")
+                        || lowerCasePath.Contains("ecf.app.config")
+                        || lowerCasePath.Contains(@"mediachase.search.config")
+                        || lowerCasePath.Contains(@"quartz.server")
                         )
                     {
                         configFiles.Add(file);
-                        i++;
 
                         // Read-only and archive flags are cleared so that the later save can
                         // overwrite the file. Every candidate is unlocked here, even one that
@@ -647,7 +644,7 @@ namespace UpdateConfigFiles
         }
 
         //gets all files in old .net 2 method that is O(n) by directories
-        private List<string> GetFilesRecursive(string b)
+        private List<string> GetFilesRecursive(string rootDirectory)
         {
             // Store results in the file results list.
             List<string> result = new List<string>();
@@ -656,7 +653,7 @@ namespace UpdateConfigFiles
             Stack<string> stack = new Stack<string>();
 
             // Add initial directory.
-            stack.Push(b);
+            stack.Push(rootDirectory);
 
             // Continue while there are directories to process
             while (stack.Count > 0)
