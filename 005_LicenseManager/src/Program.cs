@@ -51,9 +51,9 @@ namespace LicenseManager
 			Console.WriteLine("  key \t license key");
 		}
 
-		public static void UninstallLicense(string key)
+		public static void UninstallLicense(string licenseId)
 		{
-			CommerceLicensing.RemoveLicense(key);
+			CommerceLicensing.RemoveLicense(licenseId);
 		}
 
 		public static void InstallLicenseFile(string filePath)

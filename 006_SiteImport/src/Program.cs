@@ -39,7 +39,6 @@ namespace SiteImport
 
 		private static void ImportSite(string sitePath)
 		{
-			Guid siteId = AppContext.Current.ApplicationId;
 			ImportExportHelper helper = new ImportExportHelper();
 
 			// Read data
